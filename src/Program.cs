@@ -52,14 +52,14 @@ namespace CloseProductionOrder
                         var endTime1 = System.DateTime.Now;
                         TimeSpan diffTime1 = endTime1 - startTime;
 
-                        Console.WriteLine("(After " + diffTime1.TotalMilliseconds + " seconds) Error occured with code: " + oCompany.GetLastErrorCode() + " " + oCompany.GetLastErrorDescription());
+                        Console.WriteLine("(After " + diffTime1.TotalSeconds + " seconds) Error occured with code: " + oCompany.GetLastErrorCode() + " " + oCompany.GetLastErrorDescription());
                     }
                     else
                     {
                         var endTime2 = System.DateTime.Now;
                         TimeSpan diffTime2 = endTime2 - startTime;
 
-                        Console.WriteLine("(After " + diffTime2.TotalMilliseconds + " seconds) Production order closed");
+                        Console.WriteLine("(After " + diffTime2.TotalSeconds + " seconds) Production order closed");
                     }
 
                     oCompany.EndTransaction(commit ? BoWfTransOpt.wf_Commit : BoWfTransOpt.wf_RollBack);
