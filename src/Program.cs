@@ -49,17 +49,17 @@ namespace CloseProductionOrder
 
                     if (!updated)
                     {
-                        var endTime1 = System.DateTime.Now;
-                        TimeSpan diffTime1 = endTime1 - startTime;
+                        var endTime = System.DateTime.Now;
+                        TimeSpan diffTime = endTime - startTime;
 
-                        Console.WriteLine("(After " + diffTime1.TotalSeconds + " seconds) Error occured with code: " + oCompany.GetLastErrorCode() + " " + oCompany.GetLastErrorDescription());
+                        Console.WriteLine("(After " + diffTime.TotalSeconds + " seconds) Error occured with code: " + oCompany.GetLastErrorCode() + " " + oCompany.GetLastErrorDescription());
                     }
                     else
                     {
-                        var endTime2 = System.DateTime.Now;
-                        TimeSpan diffTime2 = endTime2 - startTime;
+                        var endTime = System.DateTime.Now;
+                        TimeSpan diffTime = endTime - startTime;
 
-                        Console.WriteLine("(After " + diffTime2.TotalSeconds + " seconds) Production order closed");
+                        Console.WriteLine("(After " + diffTime.TotalSeconds + " seconds) Production order closed");
                     }
 
                     oCompany.EndTransaction(commit ? BoWfTransOpt.wf_Commit : BoWfTransOpt.wf_RollBack);
